@@ -74,11 +74,12 @@ namespace Findenjo {
         }
         
         /// <summary>
-        /// Only the attribute list is reset here; the font and other values come from
-        /// FormMain.DefaultSettings.
+        /// The attribute list is reset here and the default font taken from the main window, so
+        /// Apply saves the defaults that FormMain.DefaultSettings put back.
         /// </summary>
         private void btnDefault_Click(object sender, EventArgs e) {
             this.m_formMain.DefaultSettings();
+            this.m_currentFont = this.m_formMain.Font;
             this.lbAttributes.Items.Clear();
         }
 
