@@ -11,7 +11,6 @@ namespace Findenjo {
     public class FormMain : Form {
         private FormSettings m_formSettings;
 
-        private System.ComponentModel.IContainer components = null;
         private MenuStrip menuStrip;
         private ToolStripMenuItem menuSettings;
 
@@ -44,13 +43,6 @@ namespace Findenjo {
 
         private void menuSettings_Click(object sender, EventArgs e) {
             this.m_formSettings.Show();
-        }
-
-        protected override void Dispose(bool disposing) {
-            if(disposing && this.components != null) {
-                this.components.Dispose();
-            }
-            base.Dispose(disposing);
         }
 
         private void InitializeComponent() {
