@@ -35,6 +35,10 @@ namespace Tests {
         private Form Start() {
             this.m_main = new FormMain();
             this.m_main.Show();
+            return this.Open();
+        }
+
+        private Form Open() {
             MenuStrip menu = (MenuStrip)this.m_main.Controls.Find("menuStrip", false)[0];
             menu.Items["menuSettings"].PerformClick();
             return Application.OpenForms["FormSettings"];
@@ -84,7 +88,8 @@ namespace Tests {
 
             Click(dialog, "btnCancel");
             Assert.False(dialog.Visible);
-            Assert.Same(dialog, this.Start());
+            Assert.Same(dialog, this.Open());
+            Assert.True(dialog.Visible);
             dialog.Close();
 
             Assert.False(dialog.Visible);
