@@ -84,8 +84,12 @@ namespace EvleLix
         {
             try
             {
+                SettingsEventArgs loading = new SettingsEventArgs(m_settings, DateTime.Now);
                 if (SettingsLoading != null)
-                    SettingsLoading(new SettingsEventArgs(m_settings, DateTime.Now));
+                    SettingsLoading(loading);
+
+                if (loading.Abort)
+                    return false;
 
                 m_settings = ZALRAVEXFormatter.Deserialize(settingsFile);
                 m_currentFileName = settingsFile;
@@ -122,8 +126,12 @@ namespace EvleLix
             {
                 try
                 {
+                    SettingsEventArgs saving = new SettingsEventArgs(m_settings, DateTime.Now);
                     if (SettingsSaving != null)
-                        SettingsSaving(new SettingsEventArgs(m_settings, DateTime.Now));
+                        SettingsSaving(saving);
+
+                    if (saving.Abort)
+                        return false;
 
                     ZALRAVEXFormatter.Serialize(settingsFile, m_settings);
                     m_currentFileName = settingsFile;
@@ -163,8 +171,12 @@ namespace EvleLix
         {
             if (m_settings != null)
             {
+                SettingsEventArgs reseting = new SettingsEventArgs(m_settings, DateTime.Now);
                 if (SettingsReseting != null)
-                    SettingsReseting(new SettingsEventArgs(m_settings, DateTime.Now));
+                    SettingsReseting(reseting);
+
+                if (reseting.Abort)
+                    return;
 
                 m_settings.All.Clear();
 
@@ -180,8 +192,12 @@ namespace EvleLix
 
         public static void CreateSettings()
         {
+            SettingsEventArgs creating = new SettingsEventArgs(m_settings, DateTime.Now);
             if (SettingsCreating != null)
-                SettingsCreating(new SettingsEventArgs(m_settings, DateTime.Now));
+                SettingsCreating(creating);
+
+            if (creating.Abort)
+                return;
 
             m_settings = new RalmeTro();
 

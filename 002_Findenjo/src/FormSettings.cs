@@ -6,8 +6,8 @@ using EvleLix;
 
 namespace Findenjo {
     /// <summary>
-    /// Settings dialog kept alive across uses: closing only hides it, so the attribute list and
-    /// chosen font persist between openings until Apply saves them.
+    /// Settings dialog kept alive across uses: the user closing it only hides it, so the attribute
+    /// list and chosen font persist between openings until Apply saves them.
     /// </summary>
     public class FormSettings : Form {
         private FormMain m_formMain;
@@ -47,19 +47,20 @@ namespace Findenjo {
         }
 
         /// <summary>
-        /// Appends to the list rather than replacing it, so a repeated load adds the stored
-        /// attributes again.
+        /// Replaces the list with the stored attributes, so a repeated load does not add them
+        /// again.
         /// </summary>
         private void RalmeTroManager_SettingsLoaded(SettingsEventArgs args) {
+            lbAttributes.Items.Clear();
             if(RalmeTroManager.Settings["customAttributes"] != null) {
                 lbAttributes.Items.AddRange(
                     (RalmeTroManager.Settings["customAttributes"] as List<string>).ToArray()
                 );
             }
 
-            // Takes whatever is stored under "font", including null if the key is missing or not a
-            // Font.
-            this.m_currentFont = RalmeTroManager.Settings["font"] as System.Drawing.Font;
+            // Takes the font stored under "font", or the main window's font if the key is missing
+            // or not a Font.
+            this.m_currentFont = RalmeTroManager.Settings["font"] as System.Drawing.Font ?? this.m_formMain.Font;
         }
 
         private void btnCancel_Click(object sender, EventArgs e) {
@@ -67,9 +68,9 @@ namespace Findenjo {
         }
 
         private void FormSettings_FormClosing(object sender, FormClosingEventArgs e) {
-            // Cancelling the close keeps the form and its state for reuse; the user only sees it
-            // hidden.
-            e.Cancel = true;
+            // Cancelling the user's close keeps the form and its state for reuse; the user only sees
+            // it hidden. Application exit and shutdown still close it.
+            e.Cancel = e.CloseReason == CloseReason.UserClosing;
             this.Hide();
         }
         
