@@ -134,9 +134,8 @@ namespace Findenjo {
         }
 
         private void txtAttributes_KeyPress(object sender, KeyPressEventArgs e) {
-            // Character 13 is Enter; marking it handled stops the default key processing after the
-            // add.
-            if(e.KeyChar == 13) {
+            // Marking Enter handled stops the default key processing after the add.
+            if(e.KeyChar == (char)Keys.Enter) {
                 this.btnAdd_Click(null, null);
                 e.Handled = true;
             }
